@@ -13,7 +13,7 @@ namespace FENTEBEX
     /// <summary>
     /// Yixipdm公用类，提供SetPdmCard函数组件对外接口
     /// </summary>
-    public class Yixipdm
+    public class Yixipdm : BelroVanInterface
     {
         public Yixipdm()
         {
@@ -82,10 +82,14 @@ namespace FENTEBEX
         {
             return SetPdmCard(CaxaFileName);
         }
-        public void GetFileStatus(string filepath)
+        int BelroVanInterface.SetPdmCard2(string CaxaFileName)
+        {
+            return SetPdmCard2(CaxaFileName);
+        }
+        public string GetFileStatus(string filepath)
         {
             BLL.CaXaUtil cu = new BLL.CaXaUtil();
-            cu.GetFileCurrentState(filepath);
+            return cu.GetFileCurrentState(filepath);
         }
 
 

@@ -32,6 +32,7 @@ namespace FENTEBEX.BLL
         private static string pwd = INIUtil.GetSetting("DBPwd", "Manage");
         private static string LocalDir = INIUtil.GetSetting("LocalDir", "Dir");
         private static string status1 = INIUtil.GetSetting("Status1","PDM");
+        private static string BelroVanDir = INIUtil.GetSetting("BelroVanDir", "Dir");
 
 
         /// <summary>
@@ -51,6 +52,7 @@ namespace FENTEBEX.BLL
             pwd = INIUtil.GetSetting("DBPwd", "Manage");
             LocalDir = INIUtil.GetSetting("LocalDir", "Dir");
             status1 = INIUtil.GetSetting("Status1", "PDM");
+            BelroVanDir = INIUtil.GetSetting("BelroVanDir", "Dir");
 		}
 
 
@@ -99,10 +101,10 @@ namespace FENTEBEX.BLL
                     dbname, null);//=>从setting获得的数据库登陆信息
                 Log2.I("ManageDb.init = " + server + "," + user);
 
-                // The vault API is loaded from a fixed install path. If the file is missing or the
+                // The vault API is loaded from the BelroVanDir folder. If the file is missing or the
                 // type cannot be created, the call throws into the outer catch and the method
                 // returns false.
-                IApi2 api = Loader.LoadInstance <IApi2>(@"C:\Program Files\AlneviaTech\AlneviaCaxaAddin\BelroVan\ALNEVIA.PDM.dll",
+                IApi2 api = Loader.LoadInstance <IApi2>(Path.Combine(INIUtil.AssemblyDirectory, BelroVanDir, "ALNEVIA.PDM.dll"),
                     "ALNEVIA.PDM.Api2", false);
                 Log2.I($"api.Init(pdmvalut, pdmuid, pdmpwd){pdmvalut},{pdmuid}，api is {api}");
                 api.Init(pdmvalut, pdmuid, pdmpwd);//=>如果转换不成功 会抛异常
@@ -506,7 +508,7 @@ namespace FENTEBEX.BLL
                 {
                     string sqlorder = GetSqlStr("CountRef", fileid, Itemnumber);
                     Log2.I("CountRefSql = " + sqlorder);
-                    int rt = db.exec(sqlorder);
+                    int rt = db.query(sqlorder).Rows.Count;
                     Log2.I($"现有引用记录数:{rt} ");
                     // The insert runs only when no existing reference is counted, which keeps
                     // reruns from adding duplicates.
@@ -907,8 +909,8 @@ namespace FENTEBEX.BLL
             int fileid = 0;
             int fileversion = 0;
             string pdmCurrentState = "";
-            IApi2 api = Loader.LoadInstance<IApi2>(@"C:\Program Files\AlneviaTech\AlneviaCaxaAddin\BelroVan\ALNEVIA.PDM.dll",
-                    "ALNEVIA.PDM.Api", false);
+            IApi2 api = Loader.LoadInstance<IApi2>(Path.Combine(INIUtil.AssemblyDirectory, BelroVanDir, "ALNEVIA.PDM.dll"),
+                    "ALNEVIA.PDM.Api2", false);
             Log2.I($"api.Init(pdmvalut, pdmuid, pdmpwd)" + pdmvalut + "," + pdmuid);
             api.Init(pdmvalut, pdmuid, pdmpwd);
 
@@ -985,14 +987,14 @@ namespace FENTEBEX.BLL
 
         /// <summary>
         /// Extracts the drawing's process XML through the interop assembly, loaded by reflection
-        /// from a fixed path. Returns "" when the assembly, the type or the call fails.
+        /// from the BelroVanDir folder. Returns "" when the assembly, the type or the call fails.
         /// </summary>
         public string GetCaxaXmlStr(string caxafilepath)
         {
             string returnstr = "";
             try
             {
-                Assembly n_Assembly = Assembly.LoadFile(@"C:\Program Files\AlneviaTech\AlneviaCaxaAddin\BelroVan\Interop.DraftCappInfoLib.dll");
+                Assembly n_Assembly = Assembly.LoadFile(Path.Combine(INIUtil.AssemblyDirectory, BelroVanDir, "Interop.DraftCappInfoLib.dll"));
                 foreach (Type _Type in n_Assembly.GetExportedTypes())
                 {
                     if (_Type.Name == "CappInfoClass")

@@ -115,6 +115,56 @@ namespace FENTEBEX.Model
 
 
     /// <summary>
+    /// 工艺卡公共信息：零件图号及数据卡字段 D1..D38
+    /// </summary>
+    public class GarviliaXMLDataModel
+    {
+        /// <summary>
+        /// 零件图号
+        /// </summary>
+        public string Itemlingjiantuhao { set; get; }
+
+        public string D1 { set; get; }
+        public string D2 { set; get; }
+        public string D3 { set; get; }
+        public string D4 { set; get; }
+        public string D5 { set; get; }
+        public string D6 { set; get; }
+        public string D7 { set; get; }
+        public string D8 { set; get; }
+        public string D9 { set; get; }
+        public string D10 { set; get; }
+        public string D11 { set; get; }
+        public string D12 { set; get; }
+        public string D13 { set; get; }
+        public string D14 { set; get; }
+        public string D15 { set; get; }
+        public string D16 { set; get; }
+        public string D17 { set; get; }
+        public string D18 { set; get; }
+        public string D19 { set; get; }
+        public string D20 { set; get; }
+        public string D21 { set; get; }
+        public string D22 { set; get; }
+        public string D23 { set; get; }
+        public string D24 { set; get; }
+        public string D25 { set; get; }
+        public string D26 { set; get; }
+        public string D27 { set; get; }
+        public string D28 { set; get; }
+        public string D29 { set; get; }
+        public string D30 { set; get; }
+        public string D31 { set; get; }
+        public string D32 { set; get; }
+        public string D33 { set; get; }
+        public string D34 { set; get; }
+        public string D35 { set; get; }
+        public string D36 { set; get; }
+        public string D37 { set; get; }
+        public string D38 { set; get; }
+    }
+
+    /// <summary>
     /// 中控对象模型
     /// </summary>
     public class GarviliaXmlGXDataModel
