@@ -11,6 +11,8 @@ namespace Tests
     /// </summary>
     public class Program : ITestListener
     {
+        private static readonly System.IO.TextWriter Out = Console.Out;
+
         public static int Main(string[] args)
         {
             NUnitTestAssemblyRunner runner = new NUnitTestAssemblyRunner(new DefaultTestAssemblyBuilder());
@@ -23,9 +25,9 @@ namespace Tests
         public void TestFinished(ITestResult result)
         {
             if (result.HasChildren) return;
-            Console.WriteLine($"{result.ResultState.Status}: {result.FullName}");
+            Out.WriteLine($"{result.ResultState.Status}: {result.FullName}");
             if (result.ResultState.Status == TestStatus.Failed)
-                Console.WriteLine(result.Message + Environment.NewLine + result.StackTrace);
+                Out.WriteLine(result.Message + Environment.NewLine + result.StackTrace);
         }
 
         public void TestStarted(ITest test) { }
