@@ -155,7 +155,7 @@ namespace SolroVel.Utils
                                 {
                                     s1 = msg.Dequeue();
                                 }
-                                var pathstr = Log2.path == "" ? "." : Log2.path;
+                                var pathstr = Log2.path;
                                 // CreateDirectory does nothing if the directory already exists. It
                                 // runs before every write, so a logs folder deleted at runtime is
                                 // created again.
@@ -285,7 +285,7 @@ namespace SolroVel.Utils
             var datetimestr = DateTime.Now.ToString("yyyy-MM-dd") + "_OldWriteLogFuntion.log";
             try
             {
-                var pathstr = Log2.path == "" ? "." : Log2.path;
+                var pathstr = Log2.path;
                 Directory.CreateDirectory(pathstr);
                 var fileinfo = new System.IO.FileInfo(System.IO.Path.Combine(pathstr, datetimestr));
                 if (!fileinfo.Exists)
@@ -310,10 +310,10 @@ namespace SolroVel.Utils
             }
         }
         /// <summary>
-        /// This stays empty until an Init call. Until then files go to the current directory,
+        /// This stays "." until an Init call. Until then files go to the current directory,
         /// relative to it.
         /// </summary>
-        public static string path = "";
+        public static string path = ".";
         public static string tid = "";
         public static bool debug = false;
     }
