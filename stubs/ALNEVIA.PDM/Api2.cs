@@ -47,7 +47,7 @@ namespace ALNEVIA.PDM
         public Dictionary<string, object> GetFileInfo(int fileId)
         {
             Entry e = ById(fileId);
-            return new Dictionary<string, object> { { "CurrentState", e.State }, { "IsLocked", e.CheckedOut } };
+            return new Dictionary<string, object> { { "CurrentState", e.State } };
         }
 
         public Dictionary<string, string> GetCardData(int fileId, int folderId, string configuration)
@@ -57,20 +57,12 @@ namespace ALNEVIA.PDM
 
         public bool CheckOut(int fileId)
         {
-            Entry e = ById(fileId);
-            if (e.CheckedOut) return false;
-            e.CheckedOut = true;
-            Save();
-            return true;
+            return SetCheckedOut(ById(fileId), true);
         }
 
         public bool CheckIn(int fileId)
         {
-            Entry e = ById(fileId);
-            if (!e.CheckedOut) return false;
-            e.CheckedOut = false;
-            Save();
-            return true;
+            return SetCheckedOut(ById(fileId), false);
         }
 
         public bool IsLocked(int fileId)
@@ -84,9 +76,10 @@ namespace ALNEVIA.PDM
             List<ParamV1> found = new List<ParamV1>();
             foreach (string file in Directory.GetFiles(startFolder == "" ? root : startFolder, "*", recursive ? SearchOption.AllDirectories : SearchOption.TopDirectoryOnly))
             {
-                if (!name.IsMatch(Path.GetFileName(file)) || Key(file) == StateFileName) continue;
+                string key = Key(file);
+                if (!name.IsMatch(Path.GetFileName(file)) || key == StateFileName) continue;
                 Entry e;
-                entries.TryGetValue(Key(file), out e);
+                entries.TryGetValue(key, out e);
                 if (variableConditions.All(c => e != null && e.Vars.TryGetValue((string)c.Item1, out string v) && "=" + v == (string)c.Item2))
                     found.Add(new ParamV1 { Item1 = file, Item2 = Lookup(file).Id });
             }
@@ -162,6 +155,17 @@ namespace ALNEVIA.PDM
             Entry e = entries.Values.FirstOrDefault(x => x.Id == fileId);
             if (e == null) throw new ArgumentException("No file with id " + fileId);
             return e;
+        }
+
+        /// <summary>
+        /// False when the file already is in that check-out state.
+        /// </summary>
+        private bool SetCheckedOut(Entry e, bool checkedOut)
+        {
+            if (e.CheckedOut == checkedOut) return false;
+            e.CheckedOut = checkedOut;
+            Save();
+            return true;
         }
 
         private Entry CheckedOut(string path)

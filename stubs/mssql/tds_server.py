@@ -75,7 +75,7 @@ CREATE TEMP VIEW sys_tables AS SELECT rowid AS object_id, name FROM sqlite_maste
     WHERE type = 'table' AND name NOT LIKE 'sys\\_%' ESCAPE '\\' AND name NOT LIKE 'sqlite\\_%' ESCAPE '\\';
 CREATE TEMP VIEW sys_columns AS SELECT t.object_id AS object_id, p.name AS name, p.cid + 1 AS column_id
     FROM sys_tables t, pragma_table_info(t.name) p;
-CREATE TEMP VIEW sysobjects AS SELECT object_id AS id, name, 'U' AS TYPE, 'U' AS xtype FROM sys_tables;
+CREATE TEMP VIEW sysobjects AS SELECT object_id AS id, name, 'U' AS TYPE FROM sys_tables;
 """)
 
     def run(self, sql, params):
