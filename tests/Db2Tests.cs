@@ -25,6 +25,29 @@ namespace Tests
             }
         }
 
+        public class TypedRow
+        {
+            public int Number { get; set; }
+            public bool Flag { get; set; }
+            public DateTime Stamp { get; set; }
+        }
+
+        [Test]
+        public void QueryMapsIntBitAndDatetimeColumnsOntoTheirTypes()
+        {
+            using (Db2 db = Helpers.Manage())
+            {
+                string table = "T" + Guid.NewGuid().ToString("N");
+                db.exec("create table " + table + "(Number int, Flag bit, Stamp datetime)");
+                DateTime stamp = new DateTime(2026, 12, 14, 10, 30, 15);
+                db.insert(table, "Number", 42, "Flag", true, "Stamp", stamp);
+                TypedRow row = db.query<TypedRow>("select * from " + table)[0];
+                Assert.AreEqual(42, row.Number);
+                Assert.IsTrue(row.Flag);
+                Assert.AreEqual(stamp, row.Stamp);
+            }
+        }
+
         [Test]
         public void UpdateRefusesAnEmptyWhere()
         {

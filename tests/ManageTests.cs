@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using ALNEVIASyncTool.BLL;
 using FENTEBEX.BLL;
 using FENTEBEX.Model;
 using NUnit.Framework;
@@ -121,6 +122,7 @@ namespace Tests
                 CaXaUtil cu = new CaXaUtil();
                 Assert.IsFalse(cu.ExistGX(docId.ToString(), 3));
                 cu.UpdateManageGX(new List<GarviliaXmlGXDataModel> { NewStep(db, "a") }, docId);
+                ManageDb.init("", "", "", "", null);
                 Assert.IsTrue(cu.ExistGX(docId.ToString(), 3));
                 Assert.IsFalse(cu.ExistGX(docId.ToString(), 2));
                 Assert.IsFalse(cu.ExistGX("D-" + docId, 3));

@@ -18,6 +18,13 @@ from datetime import datetime, timedelta
 COLLATION = bytes([0x09, 0x04, 0xD0, 0x00, 0x34])  # SQL_Latin1_General_CP1_CI_AS
 SELECT, INSERT, DELETE, UPDATE = 0xC1, 0xC3, 0xC4, 0xC5
 
+# A column's value comes back in the SQL Server type that its declared type names: whole numbers
+# carry their size, bit comes back as bool and datetime as datetime (each turned from SQLite's text).
+for name, size in {"TINYINT": 1, "SMALLINT": 2, "INT": 4, "INTEGER": 4, "BIGINT": 8}.items():
+    sqlite3.register_converter(name, type(name, (int,), {"size": size}))
+sqlite3.register_converter("BIT", lambda data: int(data) != 0)
+sqlite3.register_converter("DATETIME", lambda data: datetime.fromisoformat(data.decode()))
+
 
 # ---------------------------------------------------------------- T-SQL into SQLite
 
@@ -32,6 +39,7 @@ def translate(sql):
     # String literals are set aside, with an N prefix dropped, so that nothing below changes them.
     code = re.sub(r"(\bN)?('(?:[^']|'')*')", keep, sql)
     code = re.sub(r"(?i)\bGETDATE\(\)", "datetime('now', 'localtime')", code)
+    code = re.sub(r"(?i)\bint\s+identity\s*\([^()]*\)\s*primary\s+key\b", "INTEGER PRIMARY KEY", code)
     code = re.sub(r"(?i)(\[?\w+\]?\.)?\[?dbo\]?\.", "", code)
     code = re.sub(r"(?i)\bsys\.(tables|columns|extended_properties)\b", r"sys_\1", code)
     code = re.sub(r"(?i)\bOBJECT_ID\(([^()]*)\)",
@@ -68,7 +76,8 @@ def literal_value(text, params):
 
 class Database:
     def __init__(self, path):
-        self.db = sqlite3.connect(path, timeout=30, isolation_level=None, check_same_thread=False)
+        self.db = sqlite3.connect(path, timeout=30, isolation_level=None, check_same_thread=False,
+                                  detect_types=sqlite3.PARSE_DECLTYPES)
         self.db.executescript("""
 CREATE TABLE IF NOT EXISTS sys_extended_properties (major_id INTEGER, minor_id INTEGER, name TEXT, value TEXT);
 CREATE TEMP VIEW sys_tables AS SELECT rowid AS object_id, name FROM sqlite_master
@@ -147,20 +156,26 @@ def result_set(columns, rows):
     kinds = []
     for i in range(len(columns)):
         values = [r[i] for r in rows if r[i] is not None]
-        if values and all(isinstance(v, int) for v in values):
-            kinds.append("int")
+        if values and all(isinstance(v, bool) for v in values):
+            kinds.append(("bit", 1))
+        elif values and all(isinstance(v, datetime) for v in values):
+            kinds.append(("datetime", 8))
+        elif values and all(isinstance(v, int) for v in values):
+            # An expression's whole numbers come back as int when they fit in 32 bits, as count(*) does.
+            kinds.append(("int", max(getattr(v, "size", 4 if -2 ** 31 <= v < 2 ** 31 else 8) for v in values)))
         elif values and all(isinstance(v, (int, float)) for v in values):
-            kinds.append("float")
+            kinds.append(("float", 8))
         else:
-            kinds.append("str")
+            kinds.append(("str", 0))
     out = bytearray(b"\x81" + struct.pack("<H", len(columns)))
-    for name, kind in zip(columns, kinds):
+    for name, (kind, size) in zip(columns, kinds):
         out += struct.pack("<IH", 0, 0x0001)
-        out += {"int": b"\x26\x08", "float": b"\x6D\x08", "str": b"\xE7\xFF\xFF" + COLLATION}[kind]
+        out += {"int": b"\x26", "bit": b"\x68", "float": b"\x6D", "datetime": b"\x6F"}.get(kind, b"\xE7\xFF\xFF" + COLLATION)
+        out += bytes([size]) if size else b""
         out += b_varchar(name)
     for row in rows:
         out += b"\xD1"
-        for v, kind in zip(row, kinds):
+        for v, (kind, size) in zip(row, kinds):
             if kind == "str":
                 if v is None:
                     out += b"\xFF" * 8
@@ -172,8 +187,11 @@ def result_set(columns, rows):
                 out += struct.pack("<I", 0)
             elif v is None:
                 out += b"\x00"
+            elif kind == "datetime":  # days since 1900 and the time in 1/300 seconds
+                days, ticks = divmod(round((v - datetime(1900, 1, 1)) / timedelta(seconds=1) * 300), 86400 * 300)
+                out += b"\x08" + struct.pack("<iI", days, ticks)
             else:
-                out += b"\x08" + (struct.pack("<q", v) if kind == "int" else struct.pack("<d", float(v)))
+                out += bytes([size]) + (struct.pack("<d", float(v)) if kind == "float" else int(v).to_bytes(size, "little", signed=size > 1))
     return bytes(out)
 
 

@@ -884,6 +884,7 @@ namespace FENTEBEX.BLL
                 string verifysqlstr = "";
                 verifysqlstr = GetSqlStr("queryExistGX", Convert.ToInt32(docid),ver);
 
+                ManageDb.init(server, user, pwd, dbname, null);
                 using (Db2 db2 = ManageDb.open())
                 {
                     dtone = db2.query(verifysqlstr);
