@@ -49,6 +49,25 @@ namespace Tests
         }
 
         [Test]
+        public void CheckConnectionNeedsAConnectionString()
+        {
+            string global = Db2.GlobalConnString;
+            Db2.GlobalConnString = null;
+            Db2.init(null);
+            try
+            {
+                Assert.IsFalse(Db2.checkConnection());
+                using (Db2 db = Helpers.Manage())
+                    Db2.init(db.CurrentConnString);
+                Assert.IsTrue(Db2.checkConnection());
+            }
+            finally
+            {
+                Db2.GlobalConnString = global;
+            }
+        }
+
+        [Test]
         public void UpdateRefusesAnEmptyWhere()
         {
             using (Db2 db = Helpers.Manage())

@@ -1,6 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text;
+using System.Threading;
+using System.Windows.Forms;
 using ALNEVIASyncTool.BLL;
 using FENTEBEX.BLL;
 using SolroVel.DAL;
@@ -30,6 +34,32 @@ namespace Tests
             ManageDb.init(INIUtil.GetSetting("DBServer", "Manage"), INIUtil.GetSetting("DBUid", "Manage"),
                 INIUtil.GetSetting("DBPwd", "Manage"), INIUtil.GetSetting("Database", "Manage"), null);
             return ManageDb.open();
+        }
+
+        /// <summary>
+        /// Runs the call, closing each message box that it shows; the boxes' captions go into captions.
+        /// </summary>
+        public static int ClosingMessageBoxes(Func<int> call, List<string> captions)
+        {
+            bool done = false;
+            new Thread(() =>
+            {
+                for (HashSet<Form> seen = new HashSet<Form>(); !done; Thread.Sleep(200))
+                    foreach (Form box in Application.OpenForms.Cast<Form>().ToArray())
+                        if (box.GetType().Name == "MessageBoxForm" && box.IsHandleCreated && seen.Add(box))
+                        {
+                            captions.Add(box.Text);
+                            box.BeginInvoke((Action)box.Close);
+                        }
+            }) { IsBackground = true }.Start();
+            try
+            {
+                return call();
+            }
+            finally
+            {
+                done = true;
+            }
         }
 
         /// <summary>

@@ -51,10 +51,27 @@ namespace Tests
             Log2.Init(typeof(Log2).Assembly);
             string message = Helpers.NewName("message");
             Log2.I(message, "Module");
+            // Entries logged while the writer takes earlier ones from the queue all arrive, once each.
+            for (int i = 0; i < 40000; i++)
+            {
+                Log2.I(message + " #" + i);
+                if (i == 2000)
+                    Thread.Sleep(300);
+            }
             string file = Path.Combine(Path.GetDirectoryName(typeof(Log2).Assembly.Location), "logs", DateTime.Now.ToString("yyyy-MM-dd") + ".log");
-            for (int i = 0; i < 50 && !(File.Exists(file) && File.ReadAllText(file).Contains(message)); i++)
-                Thread.Sleep(100);
-            StringAssert.Contains(" -INFO Module : " + message, File.ReadAllText(file));
+            // The file is read once the writer has gone quiet: a write that meets a reader is dropped.
+            long size;
+            do
+            {
+                size = File.Exists(file) ? new FileInfo(file).Length : 0;
+                Thread.Sleep(1000);
+            }
+            while (size != new FileInfo(file).Length);
+            string text = File.ReadAllText(file);
+            StringAssert.Contains(" -INFO Module : " + message, text);
+            string[] lines = text.Split('\n').Where(l => l.Contains(message + " #")).ToArray();
+            Assert.AreEqual(40000, lines.Distinct().Count());
+            Assert.AreEqual(40000, lines.Length);
         }
 
         [Test]

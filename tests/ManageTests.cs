@@ -17,11 +17,11 @@ namespace Tests
         /// <summary>
         /// Master rows for a step type, an equipment and a mould, and a drawing document; returns the step.
         /// </summary>
-        public static GarviliaXmlGXDataModel NewStep(Db2 db, string content)
+        public static GarviliaXmlGXDataModel NewStep(Db2 db, string content, string prefix = "")
         {
             GarviliaXmlGXDataModel step = new GarviliaXmlGXDataModel
             {
-                GxName = Helpers.NewName("step"), GxEquipment = Helpers.NewName("equipment"), GxMould = Helpers.NewName("mould"), GxContent = content
+                GxName = Helpers.NewName(prefix + "step"), GxEquipment = Helpers.NewName(prefix + "equipment"), GxMould = Helpers.NewName(prefix + "mould"), GxContent = content
             };
             db.insert("obj113", "RecordGuid", Guid.NewGuid().ToString(), "_System_objNBS", Helpers.NewName("GX"), "fld025125", step.GxName, "deleted", 0);
             db.insert("obj112", "RecordGuid", Guid.NewGuid().ToString(), "_System_ObjDescription", step.GxEquipment, "deleted", 0);
@@ -42,7 +42,7 @@ namespace Tests
             using (Db2 db = Helpers.Manage())
             {
                 string msg = "";
-                Assert.IsTrue(new CaXaUtil().CheckGxModel(new List<GarviliaXmlGXDataModel> { NewStep(db, "a"), NewStep(db, "b") }, ref msg));
+                Assert.IsTrue(new CaXaUtil().CheckGxModel(new List<GarviliaXmlGXDataModel> { NewStep(db, "a"), NewStep(db, "b", "O'Neil ") }, ref msg));
                 Assert.AreEqual("", msg);
             }
         }
@@ -63,18 +63,29 @@ namespace Tests
             }
         }
 
-        [Test]
-        public void UpdateManageGXInsertsTheStepsAndReplacesThemOnARerun()
+        [TestCase("GARVILIA_PDM", "obj135", "fld025726")]
+        [TestCase("NCSE_PDM", "obj10140", "fld025732")]
+        public void UpdateManageGXInsertsTheStepsAndReplacesThemOnARerun(string vault, string documents, string content)
         {
             using (Db2 db = Helpers.Manage())
             {
                 int docId = Helpers.NewId();
-                string parent = NewDocument(db, docId, 2);
+                db.insert(documents, "RecordGuid", Guid.NewGuid().ToString(), "SWPDMDocumentId", docId, "VersionIndex", 1, "deleted", 0);
+                string parent = Guid.NewGuid().ToString();
+                db.insert(documents, "RecordGuid", parent, "SWPDMDocumentId", docId, "VersionIndex", 2, "deleted", 0);
                 List<GarviliaXmlGXDataModel> steps = new List<GarviliaXmlGXDataModel> { NewStep(db, "first"), NewStep(db, "second") };
-                CaXaUtil cu = new CaXaUtil();
-                Assert.IsTrue(cu.UpdateManageGX(steps, docId, true));
-                Assert.IsTrue(cu.UpdateManageGX(steps, docId, true));
-                DataTable rows = db.query("select fld025726, Marker, OrderIndex, isDeleted from ConfigurationData where ParentGuid = @p and ParentVersion = 2 order by idConfigurationData",
+                INIUtil.LocalSetting["PDM"]["VaultName"] = vault;
+                try
+                {
+                    CaXaUtil cu = new CaXaUtil();
+                    Assert.IsTrue(cu.UpdateManageGX(steps, docId, true));
+                    Assert.IsTrue(cu.UpdateManageGX(steps, docId, true));
+                }
+                finally
+                {
+                    INIUtil.LocalSetting["PDM"]["VaultName"] = "GARVILIA_PDM";
+                }
+                DataTable rows = db.query($"select {content}, Marker, OrderIndex, isDeleted from ConfigurationData where ParentGuid = @p and ParentVersion = 2 order by idConfigurationData",
                     db.getParam("@p", parent));
                 Assert.AreEqual(4, rows.Rows.Count);
                 string[] expected = { "first|001|0|1", "second|002|1|1", "first|001|0|0", "second|002|1|0" };

@@ -4,6 +4,7 @@ using System.Linq;
 using ALNEVIA.PDM;
 using BELROVAN;
 using FENTEBEX;
+using FENTEBEX.BLL;
 using FENTEBEX.Model;
 using NUnit.Framework;
 using SolroVel.DAL;
@@ -65,6 +66,25 @@ namespace Tests
                 Assert.AreEqual("已完成工艺设计", db.scalarStr("select fld036752 from OBJ121 where _System_objNBS = @i", db.getParam("@i", item)));
                 Assert.AreEqual(1, db.scalarInt("select count(1) from FilesReferences where ParentRecordGuid = @p", db.getParam("@p", parent)));
             }
+        }
+
+        [Test]
+        public void SetPdmCardTellsWhenTheStepsAreNotStored()
+        {
+            // A vault whose name has no Manage document table: the steps can't be stored.
+            string vault = Path.GetDirectoryName(Path.GetDirectoryName(drawing));
+            Directory.Move(vault, Path.Combine(Path.GetDirectoryName(vault), "OTHER_PDM"));
+            INIUtil.LocalSetting["PDM"]["VaultName"] = "OTHER_PDM";
+            List<string> captions = new List<string>();
+            try
+            {
+                Assert.AreEqual(0, Helpers.ClosingMessageBoxes(() => Yixipdm.SetPdmCard(drawing.Replace("GARVILIA_PDM", "OTHER_PDM")), captions));
+            }
+            finally
+            {
+                INIUtil.LocalSetting["PDM"]["VaultName"] = "GARVILIA_PDM";
+            }
+            CollectionAssert.AreEqual(new[] { "Manage数据写入异常" }, captions);
         }
 
         [Test]

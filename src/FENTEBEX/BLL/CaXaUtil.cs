@@ -298,7 +298,11 @@ namespace FENTEBEX.BLL
                             // Passing true makes UpdateManageGX soft-delete the steps already
                             // stored for the drawing's latest version, so a rerun replaces them
                             // instead of appending.
-                            UpdateManageGX(lstGxModel, DescFileID, b_existPdmFile);
+                            if (!UpdateManageGX(lstGxModel, DescFileID, b_existPdmFile))
+                            {
+                                MessageBox.Show("工序写入Manage失败，详见日志", "Manage数据写入异常");
+                                return false;
+                            }
                         }
                         else
                         {
@@ -549,6 +553,8 @@ namespace FENTEBEX.BLL
         public string GetSqlStr(string type, object value1, object value2 = null)
         {
             string returnStr = "";
+            // The drawing's own records, per vault name as in queryVersion and insertSql.
+            string parentTable = pdmvalut == "NCSE_PDM" ? "obj10140" : pdmvalut == "QCSC_PDM" ? "obj10141" : "obj135";
 
             if (type == "queryVersion")
             {
@@ -594,15 +600,14 @@ namespace FENTEBEX.BLL
             {
                 int DocID = (int)value1;
                 int ver = (int)value2;
-                // The parent record is looked up in the same table for every vault name, unlike
-                // queryVersion and insertSql.
-                returnStr = $"SELECT *  FROM ConfigurationData  where ParentGuid IN(select top 1  recordguid from obj135    where SWPDMDocumentId = '{DocID}') AND ParentVersion = {ver} and isDeleted = 0  ";
+                // The parent record is the drawing's newest one, as insertSql writes it.
+                returnStr = $"SELECT *  FROM ConfigurationData  where ParentGuid IN(select top 1  recordguid from {parentTable}    where SWPDMDocumentId = '{DocID}' order by versionindex desc) AND ParentVersion = {ver} and isDeleted = 0  ";
             }
             else if (type == "UpdateExistGX")
             {
                 int DocID = (int)value1;
                 int ver = (int)value2;
-                returnStr = $" update ConfigurationData set isDeleted=1  where ParentGuid IN (select top 1  recordguid from obj135    where SWPDMDocumentId = '{DocID}') AND ParentVersion = {ver} and isDeleted = 0  ";
+                returnStr = $" update ConfigurationData set isDeleted=1  where ParentGuid IN (select top 1  recordguid from {parentTable}    where SWPDMDocumentId = '{DocID}' order by versionindex desc) AND ParentVersion = {ver} and isDeleted = 0  ";
             }
             else if (type == "InsertRef")
             {
@@ -769,20 +774,20 @@ namespace FENTEBEX.BLL
                             {
                                 // The comparison is an exact match with no trimming, so a name
                                 // differing only by surrounding spaces is reported as missing.
-                                DataRow[] drsGxName = dtGxName.Select("GxName = '" + dblXml.GxName + "'");
+                                DataRow[] drsGxName = dtGxName.Select("GxName = '" + SqlText(dblXml.GxName) + "'");
                                 if (drsGxName.Length == 0)
                                     returnGxNameMsg = returnGxNameMsg + dblXml.GxName + ";";
 
                                 if (dblXml.GxEquipment != null && dblXml.GxEquipment.Trim() != "")
                                 {
-                                    DataRow[] drsGxEquipment = dtGxEquipment.Select("GxEquipment = '" + dblXml.GxEquipment + "'");
+                                    DataRow[] drsGxEquipment = dtGxEquipment.Select("GxEquipment = '" + SqlText(dblXml.GxEquipment) + "'");
                                     if (drsGxEquipment.Length == 0)
                                         returnGxEquipmentMsg = returnGxEquipmentMsg + dblXml.GxEquipment + ",";
                                 }
 
                                 if (dblXml.GxMould != null && dblXml.GxMould.Trim() != "")
                                 {
-                                    DataRow[] drsGxMould = dtGxMould.Select("GxMould = '" + dblXml.GxMould + "'");
+                                    DataRow[] drsGxMould = dtGxMould.Select("GxMould = '" + SqlText(dblXml.GxMould) + "'");
                                     if (drsGxMould.Length == 0)
                                         returnGxMouldMsg = returnGxMouldMsg + dblXml.GxMould + ",";
                                 }
@@ -896,6 +901,7 @@ namespace FENTEBEX.BLL
             }
             catch (Exception ex)
             {
+                Log2.E(ex);
             }
             return existing;
         }
@@ -1009,17 +1015,22 @@ namespace FENTEBEX.BLL
                         // Invoke writes those results back into this array, which is why they are
                         // read from the array after the call and not from s and b.
                         Object[] myMethodInfoParams = { caxafilepath, s, b };// 方法的传入参数
-                        object objRet = MyMethodInfo.Invoke(MyObject, myMethodInfoParams);
-                        b = (bool)myMethodInfoParams[2];
-                        returnstr = (string)myMethodInfoParams[1];
-                        Log2.I($"get xml return = {b}");
-
-                        //使用反射调用对应类下的方法
-                        MethodInfo MyMethodInfo2 = _Type.GetMethod("CloseFile");
-                        // The drawing is closed after the XML is read. This is skipped if the read
-                        // throws.
-                        Object[] myMethodInfoParams2 = { };// 方法的传入参数
-                        object objRet2 = MyMethodInfo2.Invoke(MyObject, myMethodInfoParams2);
+                        try
+                        {
+                            object objRet = MyMethodInfo.Invoke(MyObject, myMethodInfoParams);
+                            b = (bool)myMethodInfoParams[2];
+                            returnstr = (string)myMethodInfoParams[1];
+                            Log2.I($"get xml return = {b}");
+                        }
+                        finally
+                        {
+                            //使用反射调用对应类下的方法
+                            MethodInfo MyMethodInfo2 = _Type.GetMethod("CloseFile");
+                            // The drawing is closed after the XML is read, also when the read
+                            // throws.
+                            Object[] myMethodInfoParams2 = { };// 方法的传入参数
+                            object objRet2 = MyMethodInfo2.Invoke(MyObject, myMethodInfoParams2);
+                        }
                     }
                 }
             }

@@ -83,8 +83,9 @@ namespace FENTEBEX.BLL
                                         var name = line.Substring(0, line.IndexOf("="));
                                         var v = line.Substring(line.IndexOf("=") + 1);
                                         var nvc = INIUtil.LocalSetting[group];
-                                        // A repeated name in the same group keeps the last value.
-                                        if (!nvc.AllKeys.Contains(name))
+                                        // A repeated name in the same group, in any letter case,
+                                        // keeps the last value.
+                                        if (!nvc.AllKeys.Contains(name, StringComparer.InvariantCultureIgnoreCase))
                                             nvc.Add(name, v);
                                         else
                                             nvc[name] = v;

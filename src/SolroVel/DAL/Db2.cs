@@ -127,9 +127,9 @@ namespace SolroVel.DAL
             {
                 // This succeeds only if a stored connection string exists and the server accepts
                 // it. The connection is closed again by Dispose.
-                using (open(""))
+                using (Db2 db = open(""))
                 {
-                    return true;
+                    return db.isOpen();
                 }
             }
             catch
@@ -473,6 +473,10 @@ namespace SolroVel.DAL
                                     obj = Convert.ToInt32(obj);
                                 }
                             }
+                            // Any other column type is converted to the property's type, such as a
+                            // decimal column onto a double property.
+                            if (!p.PropertyType.IsInstanceOfType(obj))
+                                obj = Convert.ChangeType(obj, Nullable.GetUnderlyingType(p.PropertyType) ?? p.PropertyType);
                         }
 
                         p.SetValue(newObj, obj, null);

@@ -93,7 +93,7 @@ namespace SolroVel.Utils
         {
             set
             {
-                msg.Enqueue(value);
+                lock (msg) msg.Enqueue(value);
                 // Enqueue happens before the start check, so the first message is already queued
                 // when the writer starts.
                 if (!threadIsStart)
@@ -153,7 +153,7 @@ namespace SolroVel.Utils
                                 // present would be written before anything new is dequeued.
                                 if (s1 == "")  //s1 变量用于出现异常的缓存。
                                 {
-                                    s1 = msg.Dequeue();
+                                    lock (msg) s1 = msg.Dequeue();
                                 }
                                 var pathstr = Log2.path;
                                 // CreateDirectory does nothing if the directory already exists. It
