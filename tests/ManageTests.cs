@@ -29,10 +29,10 @@ namespace Tests
             return step;
         }
 
-        public static string NewDocument(Db2 db, int docId, int version)
+        public static string NewDocument(Db2 db, int docId, int version, string table = "obj135")
         {
             string guid = Guid.NewGuid().ToString();
-            db.insert("obj135", "RecordGuid", guid, "SWPDMDocumentId", docId, "VersionIndex", version, "deleted", 0);
+            db.insert(table, "RecordGuid", guid, "SWPDMDocumentId", docId, "VersionIndex", version, "deleted", 0);
             return guid;
         }
 
@@ -70,9 +70,8 @@ namespace Tests
             using (Db2 db = Helpers.Manage())
             {
                 int docId = Helpers.NewId();
-                db.insert(documents, "RecordGuid", Guid.NewGuid().ToString(), "SWPDMDocumentId", docId, "VersionIndex", 1, "deleted", 0);
-                string parent = Guid.NewGuid().ToString();
-                db.insert(documents, "RecordGuid", parent, "SWPDMDocumentId", docId, "VersionIndex", 2, "deleted", 0);
+                NewDocument(db, docId, 1, documents);
+                string parent = NewDocument(db, docId, 2, documents);
                 List<GarviliaXmlGXDataModel> steps = new List<GarviliaXmlGXDataModel> { NewStep(db, "first"), NewStep(db, "second") };
                 INIUtil.LocalSetting["PDM"]["VaultName"] = vault;
                 try
