@@ -12,7 +12,7 @@ using SolroVel.DAL;
 namespace Tests
 {
     /// <summary>
-    /// J1 from the host's call to the vault and the Manage tables.
+    /// Sending a drawing, from the host's call to the vault and the Manage tables.
     /// </summary>
     [Timeout(120000)]
     public class SendTests
