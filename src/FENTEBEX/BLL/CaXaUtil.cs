@@ -73,23 +73,15 @@ namespace FENTEBEX.BLL
             bool b_GetCaxaXml=false;//完成读取CaXa的标志
             bool b_checkin = false;
             bool b_checkout = false;
-            bool chkCaxa = false;
 
             string str_CappXml="";
             string DesignFilePath="";//从数据卡找到的设计文件
             string DesingFolderPath="";//设计文件文件夹路径
-            bool b_ReplaceXmlString = false;
             bool b_existPdmFile=false;//是否要更新pdm文件
-            string UpdateMsg = "";
             string querypath = "";
 
-            string str_EncodeString="";//caxaxml在数据库里的字符串
-            string str_DeCodeString="";//解码后的caxaxmlo明文
-            int returnValue=0;
             int fileid = 0;
             int DescFileID = 0;
-            string pdmName = "";
-            string caxaName = "";
             try
             {
                 // The Manage connection is set up before anything else, because CheckGxModel,
@@ -258,12 +250,9 @@ namespace FENTEBEX.BLL
                         // This writes the card of the drawing (querypath), not of the part model.
                         api.SetPDMVar(querypath, item_paramlist, "");
 
-                        int returncode = 0;
                         // The out value of this lookup is logged as a folder id but is not used
                         // again.
-                        int DesignFileID=fileid = api.GetFileIdByPath(DesignFilePath, out returncode);
-
-                        int DesignFolderID = returncode;
+                        int DesignFileID=fileid = api.GetFileIdByPath(DesignFilePath, out int DesignFolderID);
                         Log2.I($" DesignFileID = {DesignFileID} ,DesignFolderID = {DesignFolderID} ");
 
                         // A reference is added only when one does not exist yet, so rerunning the
@@ -381,8 +370,6 @@ namespace FENTEBEX.BLL
                      pwd,
                      dbname, null);//=>从setting获得的数据库登陆信息
 
-                DataTable query01 = new DataTable();
-
                 using (Db2 db = ManageDb.open())//=>通过ManageDb.open()获得连接
                 {
 
@@ -419,7 +406,7 @@ namespace FENTEBEX.BLL
                         // only rows of this document and version that are not yet deleted.
                         string countsqlstr = GetSqlStr("queryExistGX", DocID,ver);
 
-                        int count = db.exec2(countsqlstr);
+                        db.exec2(countsqlstr);
 
                         string delsqlstr = GetSqlStr("UpdateExistGX", DocID, ver);
 
@@ -986,7 +973,7 @@ namespace FENTEBEX.BLL
 
                 Log2.I("return value = "+ returndir);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
             }
             return returndir;
@@ -1017,7 +1004,7 @@ namespace FENTEBEX.BLL
                         Object[] myMethodInfoParams = { caxafilepath, s, b };// 方法的传入参数
                         try
                         {
-                            object objRet = MyMethodInfo.Invoke(MyObject, myMethodInfoParams);
+                            MyMethodInfo.Invoke(MyObject, myMethodInfoParams);
                             b = (bool)myMethodInfoParams[2];
                             returnstr = (string)myMethodInfoParams[1];
                             Log2.I($"get xml return = {b}");
@@ -1029,7 +1016,7 @@ namespace FENTEBEX.BLL
                             // The drawing is closed after the XML is read, also when the read
                             // throws.
                             Object[] myMethodInfoParams2 = { };// 方法的传入参数
-                            object objRet2 = MyMethodInfo2.Invoke(MyObject, myMethodInfoParams2);
+                            MyMethodInfo2.Invoke(MyObject, myMethodInfoParams2);
                         }
                     }
                 }
