@@ -22,7 +22,7 @@ namespace FENTEBEX.BLL
     /// </summary>
     public class CaXaUtil
     {
-        private static string pdmvalut = INIUtil.GetSetting("VaultName", "PDM");
+        private static string pdmvault = INIUtil.GetSetting("VaultName", "PDM");
         private static string pdmuid = INIUtil.GetSetting("VaultUid", "PDM");
         private static string pdmpwd = INIUtil.GetSetting("VaultPwd", "PDM");
 
@@ -43,7 +43,7 @@ namespace FENTEBEX.BLL
         public CaXaUtil()
 		{
             INIUtil.loadLocalSetting("setting.ini");//此方法从setting.ini配置文件读取下列变量值
-            pdmvalut = INIUtil.GetSetting("VaultName", "PDM");
+            pdmvault = INIUtil.GetSetting("VaultName", "PDM");
             pdmuid = INIUtil.GetSetting("VaultUid", "PDM");
             pdmpwd = INIUtil.GetSetting("VaultPwd", "PDM");
             server = INIUtil.GetSetting("DBServer", "Manage");
@@ -76,7 +76,7 @@ namespace FENTEBEX.BLL
 
             string str_CappXml="";
             string DesignFilePath="";//从数据卡找到的设计文件
-            string DesingFolderPath="";//设计文件文件夹路径
+            string DesignFolderPath="";//设计文件文件夹路径
             bool b_existPdmFile=false;//是否要更新pdm文件
             string querypath = "";
 
@@ -98,8 +98,8 @@ namespace FENTEBEX.BLL
                 // returns false.
                 IApi2 api = Loader.LoadInstance <IApi2>(Path.Combine(INIUtil.AssemblyDirectory, BelroVanDir, "ALNEVIA.PDM.dll"),
                     "ALNEVIA.PDM.Api2", false);
-                Log2.I($"api.Init(pdmvalut, pdmuid, pdmpwd){pdmvalut},{pdmuid}，api is {api}");
-                api.Init(pdmvalut, pdmuid, pdmpwd);//=>如果转换不成功 会抛异常
+                Log2.I($"api.Init(pdmvault, pdmuid, pdmpwd){pdmvault},{pdmuid}，api is {api}");
+                api.Init(pdmvault, pdmuid, pdmpwd);//=>如果转换不成功 会抛异常
 
                 GarviliaXMLDataModel cXmlFileInfo = new GarviliaXMLDataModel();//缓存文件信息
                 List<GarviliaXmlGXDataModel> lstGxModel = new List<GarviliaXmlGXDataModel>();//缓存工序清单信息
@@ -189,17 +189,17 @@ namespace FENTEBEX.BLL
 
                         querypath = CaxaFileName;
 
-                        int descfileversion = 0;
+                        int DescFolderID = 0;
                         // DescFileID keeps the drawing's id for the rest of the method. The fileid
                         // variable is overwritten a few lines later with the design file's id.
-                        DescFileID=fileid = api.GetFileIdByPath(querypath, out descfileversion);
+                        DescFileID=fileid = api.GetFileIdByPath(querypath, out DescFolderID);
                         // The drawing is checked out so its card can be written. The result is
                         // only logged; a failed checkout does not stop SetPDMVar.
                         b_checkout = api.CheckOut(fileid);
                         Log2.I($" b_checkout = {b_checkout}");
 
-                        DesingFolderPath = api.GetFolderPath(DesignFilePath);//=>得到设计文件路径不带文件名
-                        Log2.I(" DesingFolderPath = " + DesingFolderPath);
+                        DesignFolderPath = api.GetFolderPath(DesignFilePath);//=>得到设计文件路径不带文件名
+                        Log2.I(" DesignFolderPath = " + DesignFolderPath);
 
                         // Card variable names map one-to-one onto the D1..D38 fields of the parsed
                         // XML, in that order. Adding a card field means adding a key here and a
@@ -282,7 +282,7 @@ namespace FENTEBEX.BLL
                         //update 工序
                         if (lstGxModel != null && lstGxModel.Count > 0)
                         {
-                            Log2.I($"  ListGxModel.count= {lstGxModel.Count}，DesignFileID= {DesignFileID}，DesingFolderPath= {DesingFolderPath}");
+                            Log2.I($"  ListGxModel.count= {lstGxModel.Count}，DesignFileID= {DesignFileID}，DesignFolderPath= {DesignFolderPath}");
                             b_existPdmFile = true;
                             // Passing true makes UpdateManageGX soft-delete the steps already
                             // stored for the drawing's latest version, so a rerun replaces them
@@ -303,12 +303,12 @@ namespace FENTEBEX.BLL
                     //synccadds 3
                     //manage更加pdm的卡片修改条目号Itemnumber信息
                     int Fileid = 0;//=>写PDM数据卡后找到数据卡值
-                    int Fileversion = 0;
+                    int Folderid = 0;
                     bool bstatus = false;
                     Dictionary<string, string> returnCardData = new Dictionary<string, string>();
                     //att_data_card1
-                    Fileid = api.GetFileIdByPath(CaxaFileName, out Fileversion);//file对应dll的函数，根据全路径找到对应的文件特定版本，返回pdm的对象id，
-                    returnCardData = api.GetCardData(Fileid, Fileversion, "");//返回值是一个列表对象
+                    Fileid = api.GetFileIdByPath(CaxaFileName, out Folderid);//file对应dll的函数，根据全路径找到对应的文件特定版本，返回pdm的对象id，
+                    returnCardData = api.GetCardData(Fileid, Folderid, "");//返回值是一个列表对象
 
                     if (returnCardData.Count > 0)
                     {
@@ -541,22 +541,22 @@ namespace FENTEBEX.BLL
         {
             string returnStr = "";
             // The drawing's own records, per vault name as in queryVersion and insertSql.
-            string parentTable = pdmvalut == "NCSE_PDM" ? "obj10140" : pdmvalut == "QCSC_PDM" ? "obj10141" : "obj135";
+            string parentTable = pdmvault == "NCSE_PDM" ? "obj10140" : pdmvault == "QCSC_PDM" ? "obj10141" : "obj135";
 
             if (type == "queryVersion")
             {
                 int DocID = (int)value1;
                 // The version table depends on the configured vault name. Any other name leaves
                 // the result empty.
-                if (pdmvalut == "GARVILIA_PDM")
+                if (pdmvault == "GARVILIA_PDM")
                 {
                     returnStr = string.Format("select top 1  VersionIndex from obj135  as o135 where o135.SWPDMDocumentId='{0}'  order by versionindex desc", DocID);
                 }
-                if (pdmvalut == "NCSE_PDM")
+                if (pdmvault == "NCSE_PDM")
                 {
                     returnStr = string.Format("select top 1  VersionIndex from obj10140  as o10140 where o10140.SWPDMDocumentId='{0}'   order by versionindex desc", DocID);
                 }
-                if (pdmvalut == "QCSC_PDM")
+                if (pdmvault == "QCSC_PDM")
                 {
                     returnStr = string.Format("select top 1  VersionIndex from obj10141  as o10141 where o10141.SWPDMDocumentId='{0}'   order by versionindex desc", DocID);
                 }
@@ -625,7 +625,7 @@ namespace FENTEBEX.BLL
 
             if (type == "insertSql")
             {
-                if (pdmvalut == "GARVILIA_PDM")
+                if (pdmvault == "GARVILIA_PDM")
                 {
                     // INSERT ... SELECT maps columns by position in the insert list. The aliases
                     // after "as" are labels only, so the per-vault field columns in the insert
@@ -655,7 +655,7 @@ namespace FENTEBEX.BLL
                         $"	N'{SqlText(m.GxHour)}' as fld025729,	N'{SqlText(m.GxRemark)}' as fld025730";
                 }
                 //need turn to obj10140
-                if (pdmvalut == "NCSE_PDM")
+                if (pdmvault == "NCSE_PDM")
                 {
                     returnStr =
                         "insert into ConfigurationData" +
@@ -681,7 +681,7 @@ namespace FENTEBEX.BLL
                         $"	N'{SqlText(m.GxHour)}' as fld025729,	N'{SqlText(m.GxRemark)}' as fld025730";
                 }
                 //need turn to obj10141
-                if (pdmvalut == "QCSC_PDM")
+                if (pdmvault == "QCSC_PDM")
                 {
                     // Differs from the other variants in the parent table, the field columns and
                     // ParentSwFileType (-1).
@@ -741,8 +741,8 @@ namespace FENTEBEX.BLL
 
                     using (Db2 db2 = ManageDb.open())
                     {
-                        string verifyPartCommand = GetSqlStr("queryGxName", null);
-                        DataTable dtGxName = db2.query(verifyPartCommand);
+                        string queryGxName = GetSqlStr("queryGxName", null);
+                        DataTable dtGxName = db2.query(queryGxName);
                         Log2.I(string.Format("DataTable dtGxName Row count  {0}",dtGxName.Rows.Count));
 
                         string queryGxEquipment = GetSqlStr("queryGxEquipment", null);
@@ -831,13 +831,13 @@ namespace FENTEBEX.BLL
             // Returns the value of one card variable of the file's current version. A missing key
             // or a whitespace-only value both give ""; any other value is returned untrimmed.
             string qvalue = "";
-            int querycardversion = 0;
+            int querycardfolderid = 0;
             int querycardfileid = 0;
 
 
             Dictionary<string, string> returnCardData = new Dictionary<string, string>();
-            querycardfileid = api.GetFileIdByPath(CaxaFileName, out querycardversion);
-            returnCardData = api.GetCardData(querycardfileid, querycardversion, "");
+            querycardfileid = api.GetFileIdByPath(CaxaFileName, out querycardfolderid);
+            returnCardData = api.GetCardData(querycardfileid, querycardfolderid, "");
             
             if (returnCardData.Count > 0)
             {
@@ -901,14 +901,14 @@ namespace FENTEBEX.BLL
         public string GetFileCurrentState(string filepath)
         {
             int fileid = 0;
-            int fileversion = 0;
+            int folderid = 0;
             string pdmCurrentState = "";
             IApi2 api = Loader.LoadInstance<IApi2>(Path.Combine(INIUtil.AssemblyDirectory, BelroVanDir, "ALNEVIA.PDM.dll"),
                     "ALNEVIA.PDM.Api2", false);
-            Log2.I($"api.Init(pdmvalut, pdmuid, pdmpwd)" + pdmvalut + "," + pdmuid);
-            api.Init(pdmvalut, pdmuid, pdmpwd);
+            Log2.I($"api.Init(pdmvault, pdmuid, pdmpwd)" + pdmvault + "," + pdmuid);
+            api.Init(pdmvault, pdmuid, pdmpwd);
 
-            fileid = api.GetFileIdByPath(filepath, out fileversion);
+            fileid = api.GetFileIdByPath(filepath, out folderid);
 
             Dictionary<string, object> returnData = new Dictionary<string, object>();
 
