@@ -71,12 +71,10 @@ namespace SolroVel.DAL
         /// <returns></returns>
         public static Db2 open(string server, string database, string userid, string password)
         {
-            string other = "";
-
             return open("Server=" + server
                 + ";Database=" + database
                 + ";User Id=" + userid
-                + ";Password=" + password + ";" + other);
+                + ";Password=" + password + ";");
         }
         
         /// <summary>
@@ -394,17 +392,6 @@ namespace SolroVel.DAL
             List<T> ret = new List<T>();
             if (table == null || table.Rows.Count == 0) return ret;
 
-            string fieldName = string.Empty;
-            Dictionary<string, string> columns = new Dictionary<string, string>();
-            foreach (DataColumn col in table.Columns)
-            {
-                // Column names are matched case-insensitively. The first column wins when two
-                // differ only in case.
-                string f = col.ColumnName.ToUpper();
-                if (columns.ContainsKey(f)) continue;
-                columns.Add(f, col.ColumnName);
-            }
-
             foreach (DataRow row in table.Rows)
             {
                 ret.Add(RowToModel<T>(row));
@@ -432,9 +419,9 @@ namespace SolroVel.DAL
             Dictionary<string, string> columns = new Dictionary<string, string>();
             foreach (DataColumn col in row.Table.Columns)
             {
+                // Column names are matched case-insensitively. The first column wins when two
+                // differ only in case.
                 string f = col.ColumnName.ToUpper();
-
-
                 if (columns.ContainsKey(f)) continue;
                 columns.Add(f, col.ColumnName);
             }
@@ -657,9 +644,7 @@ namespace SolroVel.DAL
 select top 1 column_id from sys.columns where object_id=major_id and name=@col
 ) and major_id=Object_ID(@table) and name='" + ExtendedPropertie_Name_MS_Description + "'";
 
-            var o = scalarStr(sql, sqlParam("@col", col), sqlParam("@table", table));
-
-            return o;
+            return scalarStr(sql, sqlParam("@col", col), sqlParam("@table", table));
         }
 
         /// <summary>
@@ -675,8 +660,7 @@ select top 1 column_id from sys.columns where object_id=major_id and name=@col
             string sql = @"select top 1 value from sys.extended_properties where minor_id ='0' 
 and major_id=Object_ID(@table) and name=@name";
 
-            var o = scalarStr(sql, sqlParam("@table", table), sqlParam("@name", name));
-            return o;
+            return scalarStr(sql, sqlParam("@table", table), sqlParam("@name", name));
         }
 
         /// <summary>
