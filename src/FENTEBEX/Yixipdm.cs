@@ -29,9 +29,8 @@ namespace FENTEBEX
         public static int SetPdmCard(string CaxaFileName)
         {
             #region 日志记录功能函数
-            Assembly assembly = Assembly.GetExecutingAssembly();
             // Init runs on every call, so each call gets a new tid and a startup line.
-            Log2.Init(assembly, true);
+            Log2.Init(CurrentAssembly, true);
             //日志记录
             Log2.build("SetPdmCard", true, true);
             Log2.I("StartTime: .." + DateTime.Now.ToLongTimeString(), "");
