@@ -76,7 +76,7 @@ namespace Tests
                 Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(vault, file)));
                 File.WriteAllText(Path.Combine(vault, file), "");
             }
-            File.WriteAllText(Path.Combine(vault, "vault.txt"), stateFile, Encoding.UTF8);
+            File.WriteAllText(Path.Combine(vault, ALNEVIA.PDM.Api2.StateFileName), stateFile, Encoding.UTF8);
             return vault;
         }
     }
