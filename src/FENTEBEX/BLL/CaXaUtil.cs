@@ -189,10 +189,9 @@ namespace FENTEBEX.BLL
 
                         querypath = CaxaFileName;
 
-                        int DescFolderID = 0;
                         // DescFileID keeps the drawing's id for the rest of the method. The fileid
                         // variable is overwritten a few lines later with the design file's id.
-                        DescFileID=fileid = api.GetFileIdByPath(querypath, out DescFolderID);
+                        DescFileID=fileid = api.GetFileIdByPath(querypath, out _);
                         // The drawing is checked out so its card can be written. The result is
                         // only logged; a failed checkout does not stop SetPDMVar.
                         b_checkout = api.CheckOut(fileid);
@@ -901,14 +900,13 @@ namespace FENTEBEX.BLL
         public string GetFileCurrentState(string filepath)
         {
             int fileid = 0;
-            int folderid = 0;
             string pdmCurrentState = "";
             IApi2 api = Loader.LoadInstance<IApi2>(Path.Combine(INIUtil.AssemblyDirectory, BelroVanDir, "ALNEVIA.PDM.dll"),
                     "ALNEVIA.PDM.Api2", false);
             Log2.I($"api.Init(pdmvault, pdmuid, pdmpwd)" + pdmvault + "," + pdmuid);
             api.Init(pdmvault, pdmuid, pdmpwd);
 
-            fileid = api.GetFileIdByPath(filepath, out folderid);
+            fileid = api.GetFileIdByPath(filepath, out _);
 
             Dictionary<string, object> returnData = new Dictionary<string, object>();
 
