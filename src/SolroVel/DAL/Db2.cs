@@ -433,9 +433,8 @@ namespace SolroVel.DAL
                 {
                     string key = columns[fieldName];
                     object obj = row[key];
-                    // The DBNull check is not affected by the byte conversion below. A null
-                    // reaching a non-nullable value property makes SetValue throw; that exception
-                    // is caught and the property keeps its default.
+                    // A null reaching a non-nullable value property makes SetValue throw; that
+                    // exception is caught and the property keeps its default.
                     if (obj.GetType() == typeof(System.DBNull))
                     {
                         obj = null;
@@ -445,23 +444,9 @@ namespace SolroVel.DAL
 
                         if (obj != null)
                         {
-                            // A byte column (SQL tinyint) does not convert implicitly to bool or
-                            // int through reflection. For example, a byte 1 becomes true for a
-                            // bool property, or 1 for an int property.
-                            if (obj.GetType() == typeof(byte))
-                            {
-
-                                if (p.PropertyType == typeof(bool) || p.PropertyType == typeof(bool?))
-                                {
-                                    obj = Convert.ToBoolean(obj);
-                                }
-                                else if (p.PropertyType == typeof(int) || p.PropertyType == typeof(int?))
-                                {
-                                    obj = Convert.ToInt32(obj);
-                                }
-                            }
-                            // Any other column type is converted to the property's type, such as a
-                            // decimal column onto a double property.
+                            // A value not of the property's type is converted to it, such as a byte
+                            // column (SQL tinyint) 1 onto a bool property as true, or a decimal
+                            // column onto a double property.
                             if (!p.PropertyType.IsInstanceOfType(obj))
                                 obj = Convert.ChangeType(obj, Nullable.GetUnderlyingType(p.PropertyType) ?? p.PropertyType);
                         }
